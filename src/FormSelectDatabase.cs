@@ -1482,6 +1482,8 @@ namespace Package.SQLPackage
 					}
 					else
 					{
+						// ApplyScripts runs conditions and generic scripts through SqlHelperGeneric.
+						SetOper( connectionStringS, IsCE ? DatabaseType.OLEDB : DatabaseType.SQL, true );
 						ApplyScripts( upgradeXmlFilePath );
 						// Success here only means no exception escaped; ApplyScripts reports
 						// missing files and failed scripts in the log.
@@ -1808,7 +1810,7 @@ namespace Package.SQLPackage
 				{
 					if (!string.IsNullOrEmpty( s) && s.Trim().Length > 0)
 					{
-						if (UseGeneric)
+						if (UseGeneric || IsCE)
 						{
 							SqlHelperGeneric.ExecuteNonQuery(new ParameterizedQuery(s), -1);
 						}
@@ -2422,6 +2424,7 @@ select
             try
             {
                 dgvPartitionInfo.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
+				GetDialogDetails();
 				string cnnStr = m_PackageExecutor.GetConnectionString(true);
                 SetOper( cnnStr, DatabaseType.SQL, true );
                 tableDS = SqlHelperGeneric.ExecuteDataSet(query);
@@ -2474,6 +2477,7 @@ else                                                         -- no undo-prt obje
             ParameterizedQuery query = new ParameterizedQuery(sqlCode, pnam1);
             try
             {
+				GetDialogDetails();
 				string cnnStr = m_PackageExecutor.GetConnectionString(true);
                 SetOper( cnnStr, DatabaseType.SQL, true );
                 object tmpResult = SqlHelperGeneric.ExecuteScalar(query);
@@ -2548,6 +2552,8 @@ else                                                         -- no undo-prt obje
             bool success = false;
             try
             {
+                GetDialogDetails();
+                SetOper( m_PackageExecutor.GetConnectionString(true), DatabaseType.SQL, true );
                 using (StreamReader strmReader = new StreamReader(strScriptPath))
                 {
                     sqlCode = strmReader.ReadToEnd();
@@ -2591,6 +2597,7 @@ where
             ParameterizedQuery query = new ParameterizedQuery(sqlCode, sqlParams.ToArray());
             try
             {
+				GetDialogDetails();
 				string cnnStr = m_PackageExecutor.GetConnectionString(true);
                 SetOper( cnnStr, DatabaseType.SQL, true );
                 SqlHelperGeneric.ExecuteNonQuery(query, -1);
@@ -2630,6 +2637,7 @@ where
             ParameterizedQuery query = new ParameterizedQuery(sqlCode, sqlParams.ToArray());
             try
             {
+				GetDialogDetails();
 				string cnnStr = m_PackageExecutor.GetConnectionString(true);
                 SetOper( cnnStr, DatabaseType.SQL, true );
                 SqlHelperGeneric.ExecuteNonQuery(query, -1);
