@@ -1,0 +1,128 @@
+// Stand-in for SQL Server, which is not on these machines: a console server on 127.0.0.1 that
+// speaks enough TDS (MS-TDS) for System.Data.SqlClient and keeps each database as an SQLite file
+// in one folder. master holds sysdatabases(name); CREATE DATABASE [x] adds a file and a row;
+// dbo. qualifiers are dropped and master.x reaches master's table. Any other T-SQL goes to SQLite
+// as it is, and what SQLite cannot run comes back as a SQL error carrying SQLite's message.
+// Usage: dotnet run --project stubs/SqlServer -- PORT FOLDER   (port 0 takes a free one)
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using Microsoft.Data.Sqlite;
+
+namespace SqlServerStandIn
+{
+	internal static class Program
+	{
+		private static void Main(string[] args)
+		{
+			Databases databases = new Databases(Path.GetFullPath(args.Length > 1 ? args[1] : "databases"));
+			TcpListener listener = new TcpListener(IPAddress.Loopback, args.Length > 0 ? int.Parse(args[0]) : 0);
+			listener.Start();
+			Console.WriteLine("Listening on 127.0.0.1:{0}, process {1}", ((IPEndPoint)listener.LocalEndpoint).Port, Environment.ProcessId);
+			while(true)
+			{
+				TcpClient client = listener.AcceptTcpClient();
+				new Thread(() => new Session(client, databases).Run()) { IsBackground = true }.Start();
+			}
+		}
+	}
+
+	/// <summary>
+	/// A T-SQL error to send back to the client.
+	/// </summary>
+	internal class SqlError : Exception
+	{
+		public readonly int Number;
+		public readonly byte Class;
+
+		public SqlError(int number, byte errorClass, string message)
+			: base(message)
+		{
+			Number = number;
+			Class = errorClass;
+		}
+	}
+
+	/// <summary>
+	/// The folder of databases: one SQLite file each, listed in master's sysdatabases.
+	/// </summary>
+	internal class Databases
+	{
+		private readonly string m_Folder;
+		private readonly object m_Lock = new object();
+
+		public Databases(string folder)
+		{
+			m_Folder = folder;
+			Directory.CreateDirectory(folder);
+			using(SqliteConnection master = Connect("master"))
+			{
+				Run(master, "CREATE TABLE IF NOT EXISTS sysdatabases (name TEXT NOT NULL PRIMARY KEY COLLATE NOCASE)", null);
+				Run(master, "INSERT OR IGNORE INTO sysdatabases (name) VALUES ('master')", null);
+			}
+		}
+
+		/// <summary>
+		/// The name as sysdatabases holds it (names match without case), or null.
+		/// </summary>
+		public string Find(string name)
+		{
+			using(SqliteConnection master = Connect("master"))
+			{
+				return (string)Run(master, "SELECT name FROM sysdatabases WHERE name = @name", name);
+			}
+		}
+
+		public void Create(string name)
+		{
+			lock(m_Lock)
+			{
+				if(Find(name) != null)
+					throw new SqlError(1801, 16, String.Format("Database '{0}' already exists. Choose a different database name.", name));
+				Connect(name).Dispose();
+				using(SqliteConnection master = Connect("master"))
+				{
+					Run(master, "INSERT INTO sysdatabases (name) VALUES (@name)", name);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Opens a database; any other than master has master attached under its name.
+		/// </summary>
+		public SqliteConnection Open(string name)
+		{
+			SqliteConnection connection = Connect(name);
+			if(!name.Equals("master", StringComparison.OrdinalIgnoreCase))
+				Run(connection, "ATTACH DATABASE @name AS master", FilePath("master"));
+			return connection;
+		}
+
+		private string FilePath(string name)
+		{
+			return Path.Combine(m_Folder, name + ".sqlite");
+		}
+
+		private SqliteConnection Connect(string name)
+		{
+			SqliteConnection connection = new SqliteConnection(new SqliteConnectionStringBuilder
+			{
+				DataSource = FilePath(name),
+				Pooling = false
+			}.ToString());
+			connection.Open();
+			return connection;
+		}
+
+		private static object Run(SqliteConnection connection, string sql, string name)
+		{
+			using(SqliteCommand command = new SqliteCommand(sql, connection))
+			{
+				if(name != null)
+					command.Parameters.AddWithValue("@name", name);
+				return command.ExecuteScalar();
+			}
+		}
+	}
+}
