@@ -20,6 +20,16 @@ namespace Package.SQLPackage.Tests
 			return folder;
 		}
 
+		private static object Sqlite(string file, string sql)
+		{
+			using(SqliteConnection connection = new SqliteConnection("Data Source=" + file))
+			using(SqliteCommand command = new SqliteCommand(sql, connection))
+			{
+				connection.Open();
+				return command.ExecuteScalar();
+			}
+		}
+
 		[Fact]
 		public void StartOpensTheDialogForAnUpgrade()
 		{
@@ -135,12 +145,38 @@ namespace Package.SQLPackage.Tests
 				Assert.Contains("=== " + Path.Combine(folder, "2.sql"), d.Get<TextBox>("txtLog").Text);
 			});
 			Assert.Equal("Success: INSTALL of '" + sdf + "'database succeeded", driver.Messages.Last());
-			using(SqliteConnection connection = new SqliteConnection("Data Source=" + sdf))
-			using(SqliteCommand command = new SqliteCommand("SELECT group_concat(Name) FROM Item", connection))
+			Assert.Equal("a,b", Sqlite(sdf, "SELECT group_concat(Name) FROM Item"));
+		}
+
+		/// <summary>
+		/// The in-form path's generic branch, which CE takes, in the UpgradeFiles layout: an sql
+		/// entry, an xml entry whose conditions pick its scripts, and a missing script file.
+		/// </summary>
+		[Fact]
+		public void InFormPathRunsUpgradeFilesEntriesOnCEAndReportsAMissingScript()
+		{
+			string folder = Path.Combine(NewFolder(), "UpgradeFiles");
+			Directory.CreateDirectory(folder);
+			string sdf = Path.Combine(folder, "site.sdf");
+			Sqlite(sdf, "CREATE TABLE Item (Name TEXT)");
+			File.WriteAllText(Path.Combine(folder, "1.sql"), "INSERT INTO Item VALUES ('a')\nGO\nINSERT INTO Item VALUES ('b')");
+			File.WriteAllText(Path.Combine(folder, "2.xml"), "<scripts>" +
+				"<script><condition>SELECT 1</condition><sql>INSERT INTO Item VALUES ('x')</sql></script>" +
+				"<script><condition>SELECT 0</condition><sql>INSERT INTO Item VALUES ('never')</sql></script></scripts>");
+			string config = Path.Combine(folder, "config.xml");
+			File.WriteAllText(config, "<root><file path=\"1.sql\" type=\"sql\" /><file path=\"2.xml\" type=\"xml\" /><file path=\"3.sql\" type=\"sql\" /></root>");
+			FormDriver.Run(d =>
 			{
-				connection.Open();
-				Assert.Equal("a,b", command.ExecuteScalar());
-			}
+				d.Get<RadioButton>("radioButtonSqlCE").Checked = true;
+				d.Get<ComboBox>("comboBoxDatabase").Text = sdf;
+				d.Get<CheckBox>("chkUse83").Checked = false;
+				d.Get<CheckBox>("checkAutoApplyGeneric").Checked = false;
+				d.ChooseFile(config);
+				d.Click("buttonConfig");
+				d.Click("buttonOK");
+				Assert.Contains("Failed to find script file " + Path.Combine(folder, "3.sql"), d.Get<TextBox>("txtLog").Text);
+			});
+			Assert.Equal("a,b,x", Sqlite(sdf, "SELECT group_concat(Name) FROM Item"));
 		}
 
 		[Fact]
