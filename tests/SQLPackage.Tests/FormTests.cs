@@ -43,6 +43,23 @@ namespace Package.SQLPackage.Tests
 		}
 
 		[Fact]
+		public void RemovePartitioningStartLoadsTheDepartitionConfigAndHidesTheOptions()
+		{
+			FormDriver.Run(driver =>
+			{
+				Assert.Equal("Remove Partitioning", driver.Get<TextBox>("textBoxInformation").Text);
+				foreach(string option in new[] { "buttonConfig", "radioButtonMakeDatabase", "chkUse83", "panelOptions83", "chkUseGeneric", "radioButtonSqlCE" })
+					Assert.False(driver.Get<Control>(option).Visible, option);
+				Assert.True(driver.Get<CheckBox>("chkUse83").Checked);
+				Assert.True(driver.Get<RadioButton>("rdbSMO").Checked);
+
+				string config = driver.Get<TextBox>("textConfig").Text;
+				Assert.Equal(Path.Combine(Path.GetDirectoryName(typeof(PackageApplication).Assembly.Location), @"UndoPartitions\DepartitionFiles.xml"), config);
+				Assert.Equal(File.ReadAllText(config), driver.Get<TextBox>("textConfigContent").Text);
+			}, "RemovePartitioning");
+		}
+
+		[Fact]
 		public void AuthenticationChoiceEnablesCredentialsAndTheCEButton()
 		{
 			FormDriver.Run(driver =>

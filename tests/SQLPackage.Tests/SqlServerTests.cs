@@ -224,6 +224,47 @@ namespace Package.SQLPackage.Tests
 		}
 
 		/// <summary>
+		/// The undo script's T-SQL does not run on the stand-in: Run in remove-partitioning mode
+		/// reaches it through SMO and logs its error.
+		/// </summary>
+		[Fact]
+		public void RemovePartitioningRunAppliesTheUndoScriptThroughSMO()
+		{
+			string database = m_Server.NewDatabase("Departition");
+			FormDriver driver = FormDriver.Run(d =>
+			{
+				m_Server.LogIn(d);
+				d.Get<ComboBox>("comboBoxDatabase").Text = database;
+				d.Click("buttonOK");
+				string log = d.Get<TextBox>("txtLog").Text;
+				Assert.Contains("by SMO", log);
+				Assert.Contains("092_UndoPrt_010_General.sql\nERROR: SQLite Error 1:", log.Replace("\r", ""));
+			}, "RemovePartitioning");
+			Assert.Equal("Failure: UPGRADE of '" + database + "'database faied", driver.Messages.Last());
+		}
+
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void MakeUndoObjectsRunsTheUndoScriptAndShowsTheServersError(bool useGeneric)
+		{
+			string database = m_Server.NewDatabase("UndoObjects");
+			FormDriver driver = FormDriver.Run(d =>
+			{
+				m_Server.LogIn(d);
+				d.Get<ComboBox>("comboBoxDatabase").Text = database;
+				d.Get<CheckBox>("chkUseGeneric").Checked = useGeneric;
+				d.Get<TabControl>("tabLog").SelectedIndex = 1;
+				d.Click("btnCreateUndoObjects");
+				Assert.Contains("092_UndoPrt_010_General.sql", d.Get<TextBox>("txtLog").Text);
+				Assert.Contains("SQLite Error 1: 'near \"if\": syntax error'", d.Get<TextBox>("txtLog").Text);
+			});
+			Assert.Equal(3, driver.Messages.Count);
+			Assert.StartsWith("CreateUndoPrtObjects(): " + (useGeneric ? "ExecScript_GenericInTransaction failed" : "SQLite Error 1:"), driver.Messages[1]);
+			Assert.Equal("CreateUndoPrtObjects(): Check the Log tab for error details", driver.Messages[2]);
+		}
+
+		/// <summary>
 		/// The partition queries are T-SQL that the stand-in cannot run: each reaches it and its
 		/// error is shown and logged. A drop answered No runs nothing.
 		/// </summary>
