@@ -1482,8 +1482,9 @@ namespace Package.SQLPackage
 					}
 					else
 					{
-						// ApplyScripts runs conditions and generic scripts through SqlHelperGeneric.
-						SetOper( connectionStringS, IsCE ? DatabaseType.OLEDB : DatabaseType.SQL, true );
+						// ApplyScripts runs conditions and generic scripts through SqlHelperGeneric, on
+						// the database itself, as its SMO scripts do.
+						SetOper( IsCE ? connectionStringS : m_PackageExecutor.GetConnectionString(true), IsCE ? DatabaseType.OLEDB : DatabaseType.SQL, true );
 						ApplyScripts( upgradeXmlFilePath );
 						// Success here only means no exception escaped; ApplyScripts reports
 						// missing files and failed scripts in the log.

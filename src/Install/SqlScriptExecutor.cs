@@ -24,11 +24,17 @@ namespace Midalin.MW.Install.Business.SqlScript
 		{
 		}
 
+		/// <summary>
+		/// The scripts run on databaseName, also when the connection string names none (as when
+		/// the database has just been made). A CE connection string names its file already.
+		/// </summary>
 		internal SqlScriptExecutor(SqlScriptList scriptList, string databaseName, string connectionString, DatabaseType databaseType)
 		{
 			m_ScriptList = scriptList;
 			m_DatabaseName = databaseName;
 			m_ConnectionString = connectionString;
+			if(databaseType == DatabaseType.SQL)
+				m_ConnectionString = new SqlConnectionStringBuilder(connectionString) { InitialCatalog = databaseName }.ConnectionString;
 			m_DatabaseType = databaseType;
 			LogFile = Path.Combine(Path.GetTempPath(), "SqlScriptExecutor.log");
 		}

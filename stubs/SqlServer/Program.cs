@@ -88,15 +88,19 @@ namespace SqlServerStandIn
 			}
 		}
 
-		/// <summary>
-		/// Opens a database; any other than master has master attached under its name.
-		/// </summary>
 		public SqliteConnection Open(string name)
 		{
-			SqliteConnection connection = Connect(name);
-			if(!name.Equals("master", StringComparison.OrdinalIgnoreCase))
+			return Connect(name);
+		}
+
+		/// <summary>
+		/// Lets a batch on another database name master's tables. SQLite also finds unqualified
+		/// names in an attached database, so master is attached only for a batch that names it.
+		/// </summary>
+		public void AttachMaster(SqliteConnection connection)
+		{
+			if(Run(connection, "SELECT name FROM pragma_database_list WHERE name = @name", "master") == null)
 				Run(connection, "ATTACH DATABASE @name AS master", FilePath("master"));
-			return connection;
 		}
 
 		private string FilePath(string name)

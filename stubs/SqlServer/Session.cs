@@ -270,6 +270,8 @@ namespace SqlServerStandIn
 				sql = DboQualifier.Replace(sql, "");
 				if(m_Database.Equals("master", StringComparison.OrdinalIgnoreCase))
 					sql = MasterQualifier.Replace(sql, "");
+				else if(MasterQualifier.IsMatch(sql))
+					m_Databases.AttachMaster(m_Connection);
 				using(SqliteCommand command = new SqliteCommand(sql, m_Connection, m_Transaction))
 				{
 					command.Parameters.AddRange(parameters);
