@@ -112,6 +112,25 @@ namespace Package.SQLPackage.Tests
 		}
 
 		[Fact]
+		public void Use83ReadsTheUpgradeFilesLayoutAndSkipsEntriesThatAreNotSql()
+		{
+			string database = m_Server.NewDatabase("Layout");
+			string folder = Path.Combine(FormTests.NewFolder(), "UpgradeFiles");
+			Directory.CreateDirectory(folder);
+			File.WriteAllText(Path.Combine(folder, "1.sql"), "INSERT INTO Item VALUES ('a')");
+			File.WriteAllText(Path.Combine(folder, "2.xml"), "<scripts />");
+			string config = Path.Combine(folder, "config.xml");
+			File.WriteAllText(config, "<root><file path=\"2.xml\" type=\"xml\" /><file path=\"1.sql\" type=\"sql\" /></root>");
+			FormDriver.Run(d =>
+			{
+				Upgrade(d, database, config);
+				d.Click("buttonOK");
+				Assert.Contains("skipped: type xml", d.Get<TextBox>("txtLog").Text);
+			});
+			Assert.Equal(1L, Count(database));
+		}
+
+		[Fact]
 		public void AFailingScriptInATransactionLeavesNoRowsAndReportsFailure()
 		{
 			string database = m_Server.NewDatabase("Failing");
@@ -168,6 +187,18 @@ namespace Package.SQLPackage.Tests
 				Assert.Contains("Failed to find CONDITION file " + Path.Combine(folder, "gone.sql"), d.Get<TextBox>("txtLog").Text);
 			});
 			Assert.Equal(2L, Count(database));
+		}
+
+		[Fact]
+		public void InFormPathNamesADatabaseThatDoesNotExist()
+		{
+			FormDriver.Run(d =>
+			{
+				Upgrade(d, "Absent", ScriptConfig());
+				d.Get<CheckBox>("chkUse83").Checked = false;
+				d.Click("buttonOK");
+				Assert.Contains("The requested database [Absent] does not exist. Cannot Update a non-existing database.", d.Get<TextBox>("txtLog").Text);
+			});
 		}
 
 		[Fact]
