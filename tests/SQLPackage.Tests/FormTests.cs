@@ -13,9 +13,9 @@ namespace Package.SQLPackage.Tests
 {
 	public class FormTests
 	{
-		internal static string NewFolder()
+		internal static string NewFolder(string child = "")
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "SQLPackageTests", Guid.NewGuid().ToString("N"));
+			string folder = Path.Combine(Path.GetTempPath(), "SQLPackageTests", Guid.NewGuid().ToString("N"), child);
 			Directory.CreateDirectory(folder);
 			return folder;
 		}
@@ -172,8 +172,7 @@ namespace Package.SQLPackage.Tests
 		[Fact]
 		public void InFormPathRunsUpgradeFilesEntriesOnCEAndReportsAMissingScript()
 		{
-			string folder = Path.Combine(NewFolder(), "UpgradeFiles");
-			Directory.CreateDirectory(folder);
+			string folder = NewFolder("UpgradeFiles");
 			string sdf = Path.Combine(folder, "site.sdf");
 			Sqlite(sdf, "CREATE TABLE Item (Name TEXT)");
 			File.WriteAllText(Path.Combine(folder, "1.sql"), "INSERT INTO Item VALUES ('a')\nGO\nINSERT INTO Item VALUES ('b')");

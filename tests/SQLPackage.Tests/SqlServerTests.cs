@@ -115,8 +115,7 @@ namespace Package.SQLPackage.Tests
 		public void Use83ReadsTheUpgradeFilesLayoutAndSkipsEntriesThatAreNotSql()
 		{
 			string database = m_Server.NewDatabase("Layout");
-			string folder = Path.Combine(FormTests.NewFolder(), "UpgradeFiles");
-			Directory.CreateDirectory(folder);
+			string folder = FormTests.NewFolder("UpgradeFiles");
 			File.WriteAllText(Path.Combine(folder, "1.sql"), "INSERT INTO Item VALUES ('a')");
 			File.WriteAllText(Path.Combine(folder, "2.xml"), "<scripts />");
 			string config = Path.Combine(folder, "config.xml");
@@ -205,8 +204,7 @@ namespace Package.SQLPackage.Tests
 		public void PublicCallsCreateADatabaseAndUpgradeItFromXml()
 		{
 			string database = "Public" + Guid.NewGuid().ToString("N").Substring(0, 8);
-			string folder = Path.Combine(FormTests.NewFolder(), "UpgradeFiles");
-			Directory.CreateDirectory(folder);
+			string folder = FormTests.NewFolder("UpgradeFiles");
 			File.WriteAllText(Path.Combine(folder, "1.sql"), "CREATE TABLE Item (Name TEXT)\nGO\nINSERT INTO Item VALUES ('a')");
 			File.WriteAllText(Path.Combine(folder, "2.xml"), "<scripts><script><condition>SELECT COUNT(*) FROM Item</condition><sql>INSERT INTO Item VALUES ('b')</sql></script></scripts>");
 			string config = Path.Combine(folder, "config.xml");
