@@ -30,13 +30,13 @@ namespace LANRITOR.DataAccess.Sql
 	/// </summary>
 	public static class SqlHelperGeneric
 	{
-		internal static string ConnectionString;
-		internal static DatabaseType DatabaseType;
+		internal static string s_ConnectionString;
+		internal static DatabaseType s_DatabaseType;
 
 		public static DataSet ExecuteDataSet(ParameterizedQuery query)
 		{
 			return Execute(
-				() => SqlHelper.ExecuteDataset(ConnectionString, CommandType.Text, query.Sql, query.Parameters),
+				() => SqlHelper.ExecuteDataset(s_ConnectionString, CommandType.Text, query.Sql, query.Parameters),
 				connection =>
 				{
 					DataSet dataSet = new DataSet();
@@ -51,7 +51,7 @@ namespace LANRITOR.DataAccess.Sql
 		public static object ExecuteScalar(ParameterizedQuery query)
 		{
 			object result = Execute(
-				() => SqlHelper.ExecuteScalar(ConnectionString, CommandType.Text, query.Sql, query.Parameters),
+				() => SqlHelper.ExecuteScalar(s_ConnectionString, CommandType.Text, query.Sql, query.Parameters),
 				connection => CreateCommand(query, connection, null).ExecuteScalar());
 			return result == DBNull.Value ? null : result;
 		}
@@ -62,7 +62,7 @@ namespace LANRITOR.DataAccess.Sql
 		public static int ExecuteNonQuery(ParameterizedQuery query, int timeout)
 		{
 			return Execute(
-				() => SqlHelper.ExecuteNonQuery(ConnectionString, CommandType.Text, query.Sql, query.Parameters),
+				() => SqlHelper.ExecuteNonQuery(s_ConnectionString, CommandType.Text, query.Sql, query.Parameters),
 				connection => CreateCommand(query, connection, null).ExecuteNonQuery());
 		}
 
@@ -74,7 +74,7 @@ namespace LANRITOR.DataAccess.Sql
 			Execute(
 				() =>
 				{
-					using(SqlConnection connection = new SqlConnection(ConnectionString))
+					using(SqlConnection connection = new SqlConnection(s_ConnectionString))
 					{
 						connection.Open();
 						using(SqlTransaction transaction = connection.BeginTransaction())
@@ -102,10 +102,10 @@ namespace LANRITOR.DataAccess.Sql
 		{
 			try
 			{
-				if(DatabaseType == DatabaseType.SQL)
+				if(s_DatabaseType == DatabaseType.SQL)
 					return onSql();
 
-				using(SqlCeConnection connection = new SqlCeConnection(ConnectionString))
+				using(SqlCeConnection connection = new SqlCeConnection(s_ConnectionString))
 				{
 					connection.Open();
 					return onCE(connection);

@@ -14,8 +14,8 @@ namespace Midalin.MW.OM.DataAccess
 		public SqlOperations(string connectionString, DatabaseType databaseType)
 		{
 			m_ConnectionString = connectionString;
-			SqlHelperGeneric.ConnectionString = connectionString;
-			SqlHelperGeneric.DatabaseType = databaseType;
+			SqlHelperGeneric.s_ConnectionString = connectionString;
+			SqlHelperGeneric.s_DatabaseType = databaseType;
 		}
 
 		/// <summary>
@@ -29,8 +29,8 @@ namespace Midalin.MW.OM.DataAccess
 
 		public void Dispose()
 		{
-			if(SqlHelperGeneric.ConnectionString == m_ConnectionString)
-				SqlHelperGeneric.ConnectionString = null;
+			if(SqlHelperGeneric.s_ConnectionString == m_ConnectionString)
+				SqlHelperGeneric.s_ConnectionString = null;
 		}
 	}
 }
