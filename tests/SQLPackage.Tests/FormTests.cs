@@ -132,7 +132,9 @@ namespace Package.SQLPackage.Tests
 		{
 			FormDriver driver = FormDriver.Run(d =>
 			{
+				d.Get<TextBox>("txtLog").Text = "old";
 				d.Click("buttonOK");
+				Assert.Equal("", d.Get<TextBox>("txtLog").Text);
 				d.Get<ComboBox>("comboBoxDatabase").Text = "SomeDb";
 				d.Click("buttonOK");
 			});
