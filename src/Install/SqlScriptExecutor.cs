@@ -92,17 +92,19 @@ namespace Midalin.MW.Install.Business.SqlScript
 				return;
 			}
 
+			bool inTransaction = m_ScriptList.Method == SqlExecutionMethod.PrmQueryList_InTransaction;
 			ParameterizedQueryList queryList = new ParameterizedQueryList();
 			foreach(string batch in oper.SplitTextSql(script, ConfigurationManager.AppSettings["GoRegEx"]))
 			{
 				if(batch.Trim().Length == 0)
 					continue;
-				if(m_ScriptList.Method == SqlExecutionMethod.PrmQueryList_InTransaction)
+				if(inTransaction)
 					queryList.Add(new ParameterizedQuery(batch));
 				else
 					SqlHelperGeneric.ExecuteNonQuery(new ParameterizedQuery(batch), -1);
 			}
-			queryList.ExecuteInTransaction();
+			if(inTransaction)
+				queryList.ExecuteInTransaction();
 		}
 	}
 }
