@@ -1515,7 +1515,8 @@ namespace Package.SQLPackage
 						else
 						{
 							FileInfo fi = new FileInfo( logFile );
-							string txtFromTextFile = fi.OpenText().ReadToEnd();
+							string txtFromTextFile;
+							using(StreamReader logReader = fi.OpenText()) txtFromTextFile = logReader.ReadToEnd();
 							txtLog.Text = logFile + Environment.NewLine + Environment.NewLine + txtFromTextFile;
 							txtLogFile.Text = logFile;
 						}

@@ -68,13 +68,18 @@ namespace Package.SQLPackage.Tests
 			Assert.StartsWith("SQLPackage: ", driver.Messages[0]);
 		}
 
+		/// <summary>
+		/// Makes a database with its config, then upgrades it with another in the same dialog.
+		/// </summary>
 		[Fact]
-		public void MakeADatabaseCreatesItAndRunsItsConfig()
+		public void MakeADatabaseRunsItsConfigAndASecondRunInTheSameDialogUpgradesIt()
 		{
 			string database = "Made" + Guid.NewGuid().ToString("N").Substring(0, 8);
 			string config = ScriptConfig();
-			File.WriteAllText(Path.Combine(Path.GetDirectoryName(config), "0.sql"), "CREATE TABLE Item (Name TEXT)");
+			string folder = Path.GetDirectoryName(config);
+			File.WriteAllText(Path.Combine(folder, "0.sql"), "CREATE TABLE Item (Name TEXT)");
 			File.WriteAllText(config, "<scripts><script filename=\"0.sql\" /><script filename=\"1.sql\" /></scripts>");
+			File.WriteAllText(Path.Combine(folder, "again.xml"), "<scripts><script filename=\"2.sql\" /></scripts>");
 			FormDriver driver = FormDriver.Run(d =>
 			{
 				m_Server.LogIn(d);
@@ -83,10 +88,19 @@ namespace Package.SQLPackage.Tests
 				d.ChooseFile(config);
 				d.Click("buttonConfig");
 				d.Click("buttonOK");
+				d.Get<RadioButton>("radioButtonUpgradeDatabase").Checked = true;
+				d.Get<ComboBox>("comboBoxDatabase").Text = database;
+				d.ChooseFile(Path.Combine(folder, "again.xml"));
+				d.Click("buttonConfig");
+				d.Click("buttonOK");
+				System.IO.File.WriteAllText("/tmp/dbg.txt", d.Get<TextBox>("txtLog").Text);
+				Assert.Contains("UPGRADE of database " + database, d.Get<TextBox>("txtLog").Text);
+				Assert.Contains("=== " + Path.Combine(folder, "2.sql"), d.Get<TextBox>("txtLog").Text);
 			});
-			Assert.Equal("Success: INSTALL of '" + database + "'database succeeded", driver.Messages.Last());
+			Assert.Equal(new[] { "Success: INSTALL of '" + database + "'database succeeded", "Success: UPGRADE of '" + database + "'database succeeded" },
+				driver.Messages.Where(m => m.StartsWith("Success") || m.StartsWith("Failure")));
 			Assert.Equal(1L, m_Server.Scalar("master", "SELECT COUNT(*) FROM sysdatabases WHERE name = '" + database + "'"));
-			Assert.Equal(2L, Count(database));
+			Assert.Equal(3L, Count(database));
 		}
 
 		[Theory]
