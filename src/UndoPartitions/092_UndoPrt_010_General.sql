@@ -9,7 +9,8 @@ if object_id('dbo.DBM_Partition_undo_FirstDateToKeep') is null
 GO
 insert into dbo.DBM_Partition_undo_FirstDateToKeep (PTableName)
 select t.PTableName
-  from (values (N'SnmpMibData_New'), (N'SnmpTrap_Prt'), (N'SnmpTrapVarBindingData_Prt'),
-               (N'SyslogData_New'), (N'WindowsEvent_Prt')) t (PTableName)
+  from (select N'SnmpMibData_New' as PTableName union all select N'SnmpTrap_Prt'
+        union all select N'SnmpTrapVarBindingData_Prt' union all select N'SyslogData_New'
+        union all select N'WindowsEvent_Prt') t
  where not exists (select 1 from dbo.DBM_Partition_undo_FirstDateToKeep c where c.PTableName = t.PTableName)
 GO

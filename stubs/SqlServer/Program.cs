@@ -1,8 +1,9 @@
 // Stand-in for SQL Server, which is not on these machines: a console server on 127.0.0.1 that
 // speaks enough TDS (MS-TDS) for System.Data.SqlClient and keeps each database as an SQLite file
 // in one folder. master holds sysdatabases(name); CREATE DATABASE [x] adds a file and a row;
-// dbo. qualifiers are dropped and master.x reaches master's table. Any other T-SQL goes to SQLite
-// as it is, and what SQLite cannot run comes back as a SQL error carrying SQLite's message.
+// dbo. qualifiers are dropped and master.x reaches master's table; N'...' literals and a batch's
+// leading IF OBJECT_ID('x') IS [NOT] NULL statement (no ELSE) are taken. Any other T-SQL goes to
+// SQLite as it is, and what SQLite cannot run comes back as a SQL error carrying SQLite's message.
 // Usage: dotnet run --project stubs/SqlServer -- PORT FOLDER   (port 0 takes a free one)
 using System.Net;
 using System.Net.Sockets;

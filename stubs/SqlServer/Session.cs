@@ -16,6 +16,12 @@ namespace SqlServerStandIn
 			@"^\s*CREATE\s+DATABASE\s+(?:\[((?:[^\]]|\]\])+)\]|(\w+))\s*;?\s*$", RegexOptions.IgnoreCase);
 		private static readonly Regex DboQualifier = new Regex(@"(\[dbo\]|\bdbo)\.", RegexOptions.IgnoreCase);
 		private static readonly Regex MasterQualifier = new Regex(@"(\[master\]|\bmaster)\.", RegexOptions.IgnoreCase);
+		// A string literal; group 1 holds one written N'...' without its N.
+		private static readonly Regex StringLiteral = new Regex(@"\bN('(?:[^']|'')*')|'(?:[^']|'')*'", RegexOptions.IgnoreCase);
+		private static readonly Regex IfObjectId = new Regex(
+			@"^(?>\s+|--[^\n]*)*IF\s+OBJECT_ID\s*\(\s*'([^']*)'\s*\)\s+IS\s+(NOT\s+)?NULL\s", RegexOptions.IgnoreCase);
+		// One statement: up to and with its ';', else up to an ELSE (left to fail) or the batch's end.
+		private static readonly Regex Statement = new Regex(@"^(?:[^';]|'[^']*')*?(?:;|(?=\bELSE\b)|$)", RegexOptions.IgnoreCase);
 
 		private readonly TcpClient m_Client;
 		private readonly NetworkStream m_Stream;
@@ -272,6 +278,13 @@ namespace SqlServerStandIn
 					sql = MasterQualifier.Replace(sql, "");
 				else if(MasterQualifier.IsMatch(sql))
 					m_Databases.AttachMaster(m_Connection);
+				sql = StringLiteral.Replace(sql, literal => literal.Groups[1].Success ? literal.Groups[1].Value : literal.Value);
+				sql = IfObjectIdApplied(sql);
+				if(sql.Trim().Length == 0)
+				{
+					reply.Done(0, 0, 0);
+					return;
+				}
 				using(SqliteCommand command = new SqliteCommand(sql, m_Connection, m_Transaction))
 				{
 					command.Parameters.AddRange(parameters);
@@ -296,6 +309,26 @@ namespace SqlServerStandIn
 			{
 				reply.Error(new SqlError(50000, 16, ex.Message));
 				reply.Done(0x02, 0, 0);
+			}
+		}
+
+		/// <summary>
+		/// IF OBJECT_ID('name') IS [NOT] NULL at the start of a batch (after -- comments): the
+		/// statement that follows is kept only when the table or view is missing (present); the rest
+		/// of the batch stays.
+		/// </summary>
+		private string IfObjectIdApplied(string sql)
+		{
+			Match condition = IfObjectId.Match(sql);
+			if(!condition.Success)
+				return sql;
+			sql = sql.Substring(condition.Length);
+			using(SqliteCommand command = new SqliteCommand(
+				"SELECT COUNT(*) FROM sqlite_master WHERE type IN ('table', 'view') AND name = @name COLLATE NOCASE", m_Connection, m_Transaction))
+			{
+				command.Parameters.AddWithValue("@name", condition.Groups[1].Value.Trim('[', ']'));
+				bool missing = (long)command.ExecuteScalar() == 0;
+				return missing != condition.Groups[2].Success ? sql : sql.Substring(Statement.Match(sql).Length);
 			}
 		}
 	}

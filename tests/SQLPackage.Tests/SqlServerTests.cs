@@ -23,14 +23,14 @@ namespace Package.SQLPackage.Tests
 		}
 
 		/// <summary>
-		/// A folder with the scripts 1.sql (two batches) and 2.sql, each adding rows to Item, and
-		/// a config listing them in the //script layout.
+		/// A folder with the scripts 1.sql (two batches) and 2.sql (an N'...' literal), each adding
+		/// rows to Item, and a config listing them in the //script layout.
 		/// </summary>
 		private static string ScriptConfig()
 		{
 			string folder = FormTests.NewFolder();
 			File.WriteAllText(Path.Combine(folder, "1.sql"), "INSERT INTO Item VALUES ('a')\r\nGO\r\nINSERT INTO Item VALUES ('b')\r\n");
-			File.WriteAllText(Path.Combine(folder, "2.sql"), "INSERT INTO Item VALUES ('c')");
+			File.WriteAllText(Path.Combine(folder, "2.sql"), "INSERT INTO Item VALUES (N'c')");
 			string config = Path.Combine(folder, "config.xml");
 			File.WriteAllText(config, "<scripts><script filename=\"1.sql\" /><script filename=\"2.sql\" /></scripts>");
 			return config;
@@ -240,13 +240,12 @@ namespace Package.SQLPackage.Tests
 			Assert.True(File.Exists(sdf));
 		}
 
+		private const string UndoTable = "SELECT group_concat(PTableName || '=' || ifnull(FirstDateToKeep, '-'), ' ') FROM DBM_Partition_undo_FirstDateToKeep";
+
 		[Fact]
-		public void UpdateCheckedCutOffDatesStoresTheCheckedDates()
+		public void UpdateCheckedCutOffDatesMakesTheUndoObjectsAndStoresTheCheckedDates()
 		{
 			string database = m_Server.NewDatabase("Undo");
-			m_Server.Scalar(database, "CREATE TABLE DBM_Partition_undo_FirstDateToKeep (PTableName TEXT, FirstDateToKeep DATETIME);" +
-				"INSERT INTO DBM_Partition_undo_FirstDateToKeep (PTableName) VALUES ('SnmpMibData_New'), ('SnmpTrap_Prt')," +
-				" ('SnmpTrapVarBindingData_Prt'), ('SyslogData_New'), ('WindowsEvent_Prt')");
 			FormDriver driver = FormDriver.Run(d =>
 			{
 				m_Server.LogIn(d);
@@ -258,20 +257,13 @@ namespace Package.SQLPackage.Tests
 				d.Get<DateTimePicker>("dtpWindowsEvent").Value = new DateTime(2024, 6, 1);
 				d.Click("btnSetCheckedDates");
 			});
-			// The undo script's T-SQL does not run on the stand-in: its error is shown, then the
-			// dates are stored.
-			Assert.StartsWith("CreateUndoPrtObjects(): SQLite Error 1:", driver.Messages[1]);
-			string sql = "SELECT group_concat(PTableName || '=' || ifnull(FirstDateToKeep, '-'), ' ') FROM DBM_Partition_undo_FirstDateToKeep";
+			Assert.Single(driver.Messages);
 			Assert.Equal("SnmpMibData_New=- SnmpTrap_Prt=2024-05-10 00:00:00.000 SnmpTrapVarBindingData_Prt=2024-05-09 00:00:00.000" +
-				" SyslogData_New=- WindowsEvent_Prt=2024-06-01 00:00:00.000", m_Server.Scalar(database, sql));
+				" SyslogData_New=- WindowsEvent_Prt=2024-06-01 00:00:00.000", m_Server.Scalar(database, UndoTable));
 		}
 
-		/// <summary>
-		/// The undo script's T-SQL does not run on the stand-in: Run in remove-partitioning mode
-		/// reaches it through SMO and logs its error.
-		/// </summary>
 		[Fact]
-		public void RemovePartitioningRunAppliesTheUndoScriptThroughSMO()
+		public void RemovePartitioningRunMakesTheUndoObjectsThroughSMO()
 		{
 			string database = m_Server.NewDatabase("Departition");
 			FormDriver driver = FormDriver.Run(d =>
@@ -279,17 +271,20 @@ namespace Package.SQLPackage.Tests
 				m_Server.LogIn(d);
 				d.Get<ComboBox>("comboBoxDatabase").Text = database;
 				d.Click("buttonOK");
-				string log = d.Get<TextBox>("txtLog").Text;
-				Assert.Contains("by SMO", log);
-				Assert.Contains("092_UndoPrt_010_General.sql\nERROR: SQLite Error 1:", log.Replace("\r", ""));
+				Assert.Contains("by SMO", d.Get<TextBox>("txtLog").Text);
 			}, "RemovePartitioning");
-			Assert.Equal("Failure: UPGRADE of '" + database + "'database faied", driver.Messages.Last());
+			Assert.Equal("Success: UPGRADE of '" + database + "'database succeeded", driver.Messages.Last());
+			Assert.Equal("SnmpMibData_New=- SnmpTrap_Prt=- SnmpTrapVarBindingData_Prt=- SyslogData_New=- WindowsEvent_Prt=-", m_Server.Scalar(database, UndoTable));
 		}
 
+		/// <summary>
+		/// The undo script makes the table once and adds the five names once: a second click
+		/// changes nothing.
+		/// </summary>
 		[Theory]
 		[InlineData(false)]
 		[InlineData(true)]
-		public void MakeUndoObjectsRunsTheUndoScriptAndShowsTheServersError(bool useGeneric)
+		public void MakeUndoObjectsMakesTheUndoTableOnceOnTheSMOAndGenericPaths(bool useGeneric)
 		{
 			string database = m_Server.NewDatabase("UndoObjects");
 			FormDriver driver = FormDriver.Run(d =>
@@ -299,12 +294,12 @@ namespace Package.SQLPackage.Tests
 				d.Get<CheckBox>("chkUseGeneric").Checked = useGeneric;
 				d.Get<TabControl>("tabLog").SelectedIndex = 1;
 				d.Click("btnCreateUndoObjects");
+				d.Click("btnCreateUndoObjects");
 				Assert.Contains("092_UndoPrt_010_General.sql", d.Get<TextBox>("txtLog").Text);
-				Assert.Contains("SQLite Error 1: 'near \"if\": syntax error'", d.Get<TextBox>("txtLog").Text);
 			});
-			Assert.Equal(3, driver.Messages.Count);
-			Assert.StartsWith("CreateUndoPrtObjects(): " + (useGeneric ? "ExecScript_GenericInTransaction failed" : "SQLite Error 1:"), driver.Messages[1]);
-			Assert.Equal("CreateUndoPrtObjects(): Check the Log tab for error details", driver.Messages[2]);
+			Assert.Equal(new[] { "SQLPackage", "SUCCESS: Finished  CreateUndoPrtObjects()", "SQLPackage", "SUCCESS: Finished  CreateUndoPrtObjects()" },
+				driver.Messages.Select(m => m.StartsWith("SQLPackage") ? "SQLPackage" : m));
+			Assert.Equal(5L, m_Server.Scalar(database, "SELECT COUNT(*) FROM DBM_Partition_undo_FirstDateToKeep"));
 		}
 
 		/// <summary>
