@@ -4,6 +4,8 @@
 // dbo. qualifiers are dropped and master.x reaches master's table; N'...' literals and a batch's
 // leading IF OBJECT_ID('x') IS [NOT] NULL statement (no ELSE) are taken. Any other T-SQL goes to
 // SQLite as it is, and what SQLite cannot run comes back as a SQL error carrying SQLite's message.
+// It also answers SSRP (MS-SQLR) on UDP 127.0.0.1:1434, when that port is free, as the named
+// instance STANDIN of localhost, so that localhost\STANDIN is browsed and found.
 // Usage: dotnet run --project stubs/SqlServer -- PORT FOLDER   (port 0 takes a free one)
 using System.Net;
 using System.Net.Sockets;
@@ -20,11 +22,41 @@ namespace SqlServerStandIn
 			Databases databases = new Databases(Path.GetFullPath(args.Length > 1 ? args[1] : "databases"));
 			TcpListener listener = new TcpListener(IPAddress.Loopback, args.Length > 0 ? int.Parse(args[0]) : 0);
 			listener.Start();
-			Console.WriteLine("Listening on 127.0.0.1:{0}, process {1}", ((IPEndPoint)listener.LocalEndpoint).Port, Environment.ProcessId);
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			new Thread(() => Browser(port)) { IsBackground = true }.Start();
+			Console.WriteLine("Listening on 127.0.0.1:{0}, process {1}", port, Environment.ProcessId);
 			while(true)
 			{
 				TcpClient client = listener.AcceptTcpClient();
 				new Thread(() => new Session(client, databases).Run()) { IsBackground = true }.Start();
+			}
+		}
+
+		/// <summary>
+		/// SSRP: CLNT_BCAST_EX (0x02) and CLNT_UCAST_EX (0x03) list the one instance, and
+		/// CLNT_UCAST_INST (0x04, then its name) gives its record, in a SVR_RESP (0x05, length).
+		/// </summary>
+		private static void Browser(int port)
+		{
+			UdpClient udp;
+			try
+			{
+				udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 1434));
+			}
+			catch(SocketException)
+			{
+				Console.WriteLine("UDP 127.0.0.1:1434 is taken: SSRP is not answered");
+				return;
+			}
+			byte[] record = Encoding.ASCII.GetBytes(String.Format("ServerName;localhost;InstanceName;STANDIN;IsClustered;No;Version;15.0.2000.5;tcp;{0};;", port));
+			byte[] reply = new byte[] { 0x05, (byte)record.Length, (byte)(record.Length >> 8) }.Concat(record).ToArray();
+			while(true)
+			{
+				IPEndPoint client = null;
+				byte[] request = udp.Receive(ref client);
+				if(request.Length > 0 && (request[0] == 0x02 || request[0] == 0x03 || request[0] == 0x04
+					&& Encoding.ASCII.GetString(request, 1, request.Length - 1).TrimEnd('\0').Equals("STANDIN", StringComparison.OrdinalIgnoreCase)))
+					udp.Send(reply, reply.Length, client);
 			}
 		}
 	}

@@ -68,6 +68,24 @@ namespace Package.SQLPackage.Tests
 			Assert.StartsWith("SQLPackage: ", driver.Messages[0]);
 		}
 
+		[Fact]
+		public void ServerDropDownListsTheStandInAndItsDatabasesComeThroughThatName()
+		{
+			string database = m_Server.NewDatabase("Browsed");
+			FormDriver driver = FormDriver.Run(d =>
+			{
+				m_Server.LogIn(d);
+				ComboBox servers = d.Get<ComboBox>("comboBoxServer");
+				DropDown(servers);
+				servers.SelectedItem = @"localhost\STANDIN";
+				Assert.Equal(@"localhost\STANDIN", servers.Text);
+				ComboBox databases = d.Get<ComboBox>("comboBoxDatabase");
+				DropDown(databases);
+				Assert.Contains(database, databases.Items.Cast<string>());
+			});
+			Assert.Empty(driver.Messages);
+		}
+
 		/// <summary>
 		/// Makes a database with its config, then upgrades it with another in the same dialog.
 		/// </summary>
