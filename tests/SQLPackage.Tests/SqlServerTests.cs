@@ -111,7 +111,6 @@ namespace Package.SQLPackage.Tests
 				d.ChooseFile(Path.Combine(folder, "again.xml"));
 				d.Click("buttonConfig");
 				d.Click("buttonOK");
-				System.IO.File.WriteAllText("/tmp/dbg.txt", d.Get<TextBox>("txtLog").Text);
 				Assert.Contains("UPGRADE of database " + database, d.Get<TextBox>("txtLog").Text);
 				Assert.Contains("=== " + Path.Combine(folder, "2.sql"), d.Get<TextBox>("txtLog").Text);
 			});
