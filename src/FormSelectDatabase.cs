@@ -1740,7 +1740,8 @@ namespace Package.SQLPackage
 		private void ExecuteScript_SMO(string scriptContent, string pathToLog, bool runTwice)
 		{
 			AppendLog_AnyText(pathToLog);
-			ScriptUtils.SMOExecuteScript( GetSqlConnection(), scriptContent);
+			using(SqlConnection sqlcon = GetSqlConnection())
+				ScriptUtils.SMOExecuteScript( sqlcon, scriptContent);
 			if (runTwice)
 				ExecuteScript_SMO(scriptContent, string.Format("Second run: {0}", pathToLog), false);
 		}
@@ -1818,7 +1819,8 @@ namespace Package.SQLPackage
 						}
 						else
 						{
-							ScriptUtils.SMOExecuteScript( GetSqlConnection(), s);
+							using(SqlConnection sqlcon = GetSqlConnection())
+								ScriptUtils.SMOExecuteScript( sqlcon, s);
 						}
 					}
 				}

@@ -1,6 +1,8 @@
 using System;
+using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
+using System.Net.NetworkInformation;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
@@ -217,6 +219,34 @@ namespace Package.SQLPackage.Tests
 				Assert.Contains("Failed to find CONDITION file " + Path.Combine(folder, "gone.sql"), d.Get<TextBox>("txtLog").Text);
 			});
 			Assert.Equal(2L, Count(database));
+		}
+
+		/// <summary>
+		/// The scripts run through SMO give their connections back: once the pools are cleared,
+		/// the run has left no connection to the server open.
+		/// </summary>
+		[Fact]
+		public void InFormPathLeavesNoConnectionOpen()
+		{
+			string database = m_Server.NewDatabase("Closed");
+			string config = ScriptConfig();
+			int before = OpenConnections();
+			FormDriver.Run(d =>
+			{
+				Upgrade(d, database, config);
+				d.Get<CheckBox>("chkUse83").Checked = false;
+				d.Get<CheckBox>("checkAutoApplyGeneric").Checked = false;
+				d.Click("buttonOK");
+			});
+			Assert.Equal(3L, Count(database));
+			Assert.Equal(before, OpenConnections());
+		}
+
+		private int OpenConnections()
+		{
+			SqlConnection.ClearAllPools();
+			int port = int.Parse(m_Server.Server.Split(',')[1]);
+			return IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections().Count(c => c.RemoteEndPoint.Port == port && c.State == TcpState.Established);
 		}
 
 		[Fact]
