@@ -69,11 +69,12 @@ namespace Package.SQLPackage
 					// string.
 					int start = tmpStr.ToLower().IndexOf("server={") + 8;
 					int end = tmpStr.IndexOf('}', start);
-					items = tmpStr.Substring(start, end - start).Split(',');
+					if(start >= 8 && end >= start)
+						items = tmpStr.Substring(start, end - start).Split(',');
 				}
 
 				// Handles are released in reverse order of allocation. items stays null when the
-				// browse call fails, and the caller checks for that.
+				// browse call fails or its reply holds no server list, and the caller checks for that.
 				SQLDisconnect(hdbc);
 				SQLFreeConnect(hdbc);
 				SQLFreeEnv(henv);
