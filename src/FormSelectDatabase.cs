@@ -2379,9 +2379,9 @@ select
        ,partition_number
        ,Size_BASE.[rowCount]
        --,Size_MB         = cast(((usedpages + reservedpages) * 8.) / 1012  as decimal(9,2))
-       ,DataSize_MB     = cast(((data_pages) * 8.) / 1012  as decimal(9,2))
-       ,TotalSize_MB    = cast((usedpages                   * 8.) / 1012  as decimal(9,2))
-       ,Reserved_MB     = cast((reservedpages               * 8.) / 1012  as decimal(9,2))
+       ,DataSize_MB     = cast(((data_pages) * 8.) / 1024  as decimal(9,2))
+       ,TotalSize_MB    = cast((usedpages                   * 8.) / 1024  as decimal(9,2))
+       ,Reserved_MB     = cast((reservedpages               * 8.) / 1024  as decimal(9,2))
        ,object_id
    from 
         Size_BASE    
