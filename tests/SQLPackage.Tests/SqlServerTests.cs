@@ -51,6 +51,16 @@ namespace Package.SQLPackage.Tests
 			return (long)m_Server.Scalar(database, "SELECT COUNT(*) FROM Item");
 		}
 
+		/// <summary>
+		/// The open connections to the stand-in, once the pools have closed their idle ones.
+		/// </summary>
+		private int OpenConnections()
+		{
+			SqlConnection.ClearAllPools();
+			int port = int.Parse(m_Server.Server.Split(',')[1]);
+			return IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections().Count(c => c.RemoteEndPoint.Port == port && c.State == TcpState.Established);
+		}
+
 		[Fact]
 		public void DatabaseDropDownListsTheServersDatabasesAndShowsAWrongServersError()
 		{
@@ -240,13 +250,6 @@ namespace Package.SQLPackage.Tests
 			});
 			Assert.Equal(3L, Count(database));
 			Assert.Equal(before, OpenConnections());
-		}
-
-		private int OpenConnections()
-		{
-			SqlConnection.ClearAllPools();
-			int port = int.Parse(m_Server.Server.Split(',')[1]);
-			return IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections().Count(c => c.RemoteEndPoint.Port == port && c.State == TcpState.Established);
 		}
 
 		[Fact]
